@@ -4,7 +4,6 @@ using System.Drawing;
 using System.ComponentModel;
 using LanraRo.EasyExcel.Design;
 using LanraRo.EasyExcel.Base;
-using LanraRo.EasyExcel.Design.Properties;
 
 namespace LanraRo.EasyExcel.AddIns
 {

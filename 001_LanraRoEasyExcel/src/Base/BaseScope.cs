@@ -104,7 +104,7 @@ namespace LanraRo.EasyExcel.Base
                     xlApp.Quit();
                     IsAppOpened = false;
                 }
-                Marshal.ReleaseComObject(xlApp);
+                if (Marshal.IsComObject(xlApp)) Marshal.ReleaseComObject(xlApp);
                 xlApp = null;
             }
             

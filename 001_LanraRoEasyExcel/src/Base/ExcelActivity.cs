@@ -265,7 +265,7 @@ namespace LanraRo.EasyExcel.Base
         {
             if (xlWorkSheet != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkSheet);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(xlWorkSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkSheet);
                 xlWorkSheet = null;
             }
             ClearnGarbage();

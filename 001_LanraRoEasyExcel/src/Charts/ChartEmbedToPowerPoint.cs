@@ -143,8 +143,7 @@ public class ChartEmbedToPowerPoint : BaseActivity
         {
             // PowerPoint is started by class id through late activation, creating a separate
             // application instance that this method must quit itself.
-            Type pptAppType = System.Type.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B"));
-            pptApp = (Application)Activator.CreateInstance(pptAppType);
+            pptApp = new Application();
 
             // Opened with ReadOnly, Untitled and WithWindow all false, so the file can be saved in
             // place without showing a window.
@@ -203,11 +202,11 @@ public class ChartEmbedToPowerPoint : BaseActivity
             // Close and Quit run on both paths, and the COM references are released so the
             // PowerPoint process can exit.
             pres.Close();
-            Marshal.ReleaseComObject(pres);
+            if (Marshal.IsComObject(pres)) Marshal.ReleaseComObject(pres);
             pres = null;
                 
             pptApp.Quit();
-            Marshal.ReleaseComObject(pptApp);
+            if (Marshal.IsComObject(pptApp)) Marshal.ReleaseComObject(pptApp);
             pptApp = null;
         }
         catch (Exception excep)
@@ -217,13 +216,13 @@ public class ChartEmbedToPowerPoint : BaseActivity
             if (pres != null)
             {
                 pres.Close();
-                Marshal.ReleaseComObject(pres);
+                if (Marshal.IsComObject(pres)) Marshal.ReleaseComObject(pres);
                 pres = null;
             }
             if (pptApp != null)
             {
                 pptApp.Quit();
-                Marshal.ReleaseComObject(pptApp);
+                if (Marshal.IsComObject(pptApp)) Marshal.ReleaseComObject(pptApp);
                 pptApp = null;
             }
             throw excep;

@@ -1,0 +1,10 @@
+namespace LanraRo.EasyExcel.Design
+{
+  public partial class ExtractHyperLinksDesigner
+  {
+    public ExtractHyperLinksDesigner()
+    {
+      InitializeComponent();
+    }
+  }
+}
