@@ -50,11 +50,14 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        /// <summary>Closes every workbook without saving.</summary>
+        /// <summary>
+        /// Closes every workbook without saving; what was copied goes with it, as alerts are off.
+        /// </summary>
         public void Quit()
         {
             foreach (var workbook in Workbooks.Open_.ToList())
                 workbook.Close(false);
+            OfficeClipboard.Clear();
         }
     }
 

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using OfficeOpenXml;
 using OfficeOpenXml.Table;
@@ -233,7 +234,22 @@ namespace Microsoft.Office.Interop.Excel
         public AutoFilter AutoFilter => new AutoFilter(sheet, table);
 
         /// <summary>Deletes the table and its cells' contents.</summary>
-        public void Delete() => sheet.Sheet.Tables.Delete(table, true);
+        public void Delete()
+        {
+            // EPPlus 4.5 leaves the table's part and its place in the sheet behind; they go here.
+            const BindingFlags inner = BindingFlags.NonPublic | BindingFlags.Instance;
+            var id = (string)typeof(ExcelTable).GetProperty("RelationshipID", inner).GetValue(table);
+            var ns = new XmlNamespaceManager(new NameTable());
+            ns.AddNamespace("d", Worksheet.ExcelPackage_schemaMain);
+            ns.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            var node = sheet.Sheet.WorksheetXml.SelectSingleNode($"//d:tableParts/d:tablePart[@r:id='{id}']", ns);
+            node?.ParentNode.RemoveChild(node);
+            var part = typeof(ExcelWorksheet).GetProperty("Part", inner).GetValue(sheet.Sheet);
+            part.GetType().GetMethod("DeleteRelationship", inner).Invoke(part, new object[] { id });
+            var package = sheet.Book.Package.Package;
+            package.GetType().GetMethod("DeletePart", inner).Invoke(package, new object[] { table.TableUri });
+            sheet.Sheet.Tables.Delete(table, true);
+        }
     }
 
     public class ListColumns
