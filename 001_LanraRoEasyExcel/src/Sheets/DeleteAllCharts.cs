@@ -40,6 +40,7 @@ namespace LanraRo.EasyExcel.Sheets
             // left untouched.
             if ((chartObjs != null) && (chartObjs.Count > 0))
                 chartObjs.Delete();
+            base.SaveWorkBook(true);
         }
     }
 }
