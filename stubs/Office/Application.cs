@@ -100,18 +100,20 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Workbook
     {
-        internal readonly ExcelPackage Package;
-        private readonly string password;
-        private readonly Dictionary<ExcelWorksheet, Worksheet> sheets = new Dictionary<ExcelWorksheet, Worksheet>();
+        private readonly string file, password;
+        private Dictionary<ExcelWorksheet, Worksheet> sheets = new Dictionary<ExcelWorksheet, Worksheet>();
         private Worksheet activeSheet;
 
         internal Workbook(Application application, ExcelPackage package, string password)
         {
             Application = application;
             Package = package;
+            file = package.File.FullName;
             this.password = password;
             Worksheets = new Sheets(this);
         }
+
+        internal ExcelPackage Package { get; private set; }
 
         public Application Application { get; }
 
@@ -146,9 +148,17 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Writes the workbook to its file, encrypted again when it was opened with a password.</summary>
         public void Save()
         {
-            // EPPlus closes its package on Save, so the bytes are written to the file by hand.
             var bytes = string.IsNullOrEmpty(password) ? Package.GetAsByteArray() : Package.GetAsByteArray(password);
-            File.WriteAllBytes(Package.File.FullName, bytes);
+            File.WriteAllBytes(file, bytes);
+            // EPPlus closes its package once saved: the workbook goes on in a copy loaded from the
+            // saved bytes, and each sheet follows its own.
+            var stream = new MemoryStream(bytes);
+            var reloaded = string.IsNullOrEmpty(password) ? new ExcelPackage(stream) : new ExcelPackage(stream, password);
+            foreach (var sheet in sheets.Values)
+                sheet.Sheet = reloaded.Workbook.Worksheets[sheet.Sheet.Name];
+            sheets = sheets.Values.Where(w => w.Sheet != null).ToDictionary(w => w.Sheet);
+            Package.Dispose();
+            Package = reloaded;
         }
 
         /// <summary>Saves only when SaveChanges is true.</summary>

@@ -15,7 +15,7 @@ namespace Microsoft.Office.Interop.Excel
     public class Worksheet
     {
         internal readonly Workbook Book;
-        internal readonly ExcelWorksheet Sheet;
+        internal ExcelWorksheet Sheet;
         // Every Range made on this sheet, so that deleting or inserting rows and columns moves them.
         internal readonly List<WeakReference<Range>> Ranges = new List<WeakReference<Range>>();
         internal int? SplitRow, SplitColumn;
@@ -24,7 +24,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             Book = book;
             Sheet = sheet;
-            Tab = new Tab(sheet);
+            Tab = new Tab(this);
             Hyperlinks = new SheetHyperlinks(this);
             Sort = new Sort(this);
         }
@@ -153,15 +153,15 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Tab
     {
-        private readonly ExcelWorksheet sheet;
+        private readonly Worksheet sheet;
 
-        internal Tab(ExcelWorksheet sheet) { this.sheet = sheet; }
+        internal Tab(Worksheet sheet) { this.sheet = sheet; }
 
         /// <summary>A System.Drawing.Color or an OLE colour.</summary>
         public object Color
         {
-            get => ColorTranslator.ToOle(sheet.TabColor);
-            set => sheet.TabColor = Range.ToColor(value);
+            get => ColorTranslator.ToOle(sheet.Sheet.TabColor);
+            set => sheet.Sheet.TabColor = Range.ToColor(value);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Activities;
+using System.Activities.Statements;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -39,6 +40,18 @@ namespace LanraRoEasyExcel.Tests
             Assert.Equal(7, Run(file, new FindLastRow(), "secret")["RowIndex"]);
             Assert.ThrowsAny<Exception>(() => Run(file, new FindLastRow(), "wrong"));
             Assert.ThrowsAny<Exception>(() => Run(file, new FindLastRow()));
+        }
+
+        [Fact]
+        public void ScopeRunsEveryActivityOfItsBodyOnOneWorkbook()
+        {
+            var file = Make(ws => ws.Workbook.Worksheets.Add("Sheet2"), "secret");
+            var scope = new ExcelScope { FilePath = file, FilePassword = "secret" };
+            var body = (Sequence)scope.Body.Handler;
+            body.Activities.Add(new MoveSheet { SheetName = "Sheet2", BeforeSheet = ":First", Delay = 0 });
+            body.Activities.Add(new TabColor { Tab_Color = Color.Blue, Delay = 0 });
+            WorkflowInvoker.Invoke(scope);
+            Assert.Equal("Sheet2,Sheet1," + Color.Blue.ToArgb(), Read(file, book => $"{book.Worksheets[1].Name},{book.Worksheets[2].Name},{book.Worksheets[2].TabColor.ToArgb()}", "secret"));
         }
 
         [Fact]
