@@ -61,16 +61,12 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbooks : IEnumerable
+    public class Workbooks
     {
         private readonly Application application;
         internal readonly List<Workbook> Open_ = new List<Workbook>();
 
         internal Workbooks(Application application) { this.application = application; }
-
-        public int Count => Open_.Count;
-
-        public IEnumerator GetEnumerator() => Open_.GetEnumerator();
 
         /// <summary>Loads the file, decrypting it with Password when one is given.</summary>
         public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null,
@@ -148,15 +144,14 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Writes the workbook to its file, encrypted again when it was opened with a password.</summary>
         public void Save()
         {
+            var live = sheets.Values.Where(w => Package.Workbook.Worksheets.Contains(w.Sheet)).ToList();
             var bytes = string.IsNullOrEmpty(password) ? Package.GetAsByteArray() : Package.GetAsByteArray(password);
             File.WriteAllBytes(file, bytes);
             // EPPlus closes its package once saved: the workbook goes on in a copy loaded from the
             // saved bytes, and each sheet follows its own.
             var stream = new MemoryStream(bytes);
             var reloaded = string.IsNullOrEmpty(password) ? new ExcelPackage(stream) : new ExcelPackage(stream, password);
-            foreach (var sheet in sheets.Values)
-                sheet.Sheet = reloaded.Workbook.Worksheets[sheet.Sheet.Name];
-            sheets = sheets.Values.Where(w => w.Sheet != null).ToDictionary(w => w.Sheet);
+            sheets = live.ToDictionary(w => w.Sheet = reloaded.Workbook.Worksheets[w.Sheet.Name]);
             Package.Dispose();
             Package = reloaded;
         }
@@ -257,7 +252,7 @@ namespace Microsoft.Office.Interop.Excel
         private int Pane(string attribute)
         {
             var ns = new XmlNamespaceManager(new NameTable());
-            ns.AddNamespace("d", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");
+            ns.AddNamespace("d", Worksheet.SchemaMain);
             var pane = sheet.Sheet.WorksheetXml.SelectSingleNode("//d:sheetView/d:pane[@state='frozen']", ns) as XmlElement;
             return pane != null && int.TryParse(pane.GetAttribute(attribute), out var n) ? n : 0;
         }
@@ -274,8 +269,6 @@ namespace Microsoft.Office.Interop.Excel
         private readonly List<AddIn> items;
 
         internal AddIns(List<AddIn> items) { this.items = items; }
-
-        public int Count => items.Count;
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }

@@ -55,7 +55,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Range : IEnumerable
+    public class Range
     {
         internal const int MaxRow = 1048576, MaxColumn = 16384;
         internal readonly Worksheet Sheet;
@@ -188,8 +188,6 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>The cells that hold a value or a formula, in row order.</summary>
         internal IEnumerable<ExcelRangeBase> CellsWithValues() =>
             Areas.SelectMany(a => ExcelCells(a)).Where(c => (c.Value != null && !"".Equals(c.Value)) || !string.IsNullOrEmpty(c.Formula));
-
-        public IEnumerator GetEnumerator() => CellAddresses().Select(c => new Range(Sheet, new Area(c.Row, c.Column, c.Row, c.Column))).ToList().GetEnumerator();
 
         #endregion
 

@@ -91,12 +91,12 @@ namespace Microsoft.Office.Interop.Excel
                 if (value || address == null) return;
                 for (int row = address.Start.Row; row <= address.End.Row; row++)
                     Sheet.Row(row).Hidden = false;
-                var node = Sheet.WorksheetXml.DocumentElement["autoFilter", ExcelPackage_schemaMain];
+                var node = Sheet.WorksheetXml.DocumentElement["autoFilter", SchemaMain];
                 node?.ParentNode.RemoveChild(node);
             }
         }
 
-        internal const string ExcelPackage_schemaMain = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+        internal const string SchemaMain = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
 
         public ListObjects ListObjects => new ListObjects(this);
 
@@ -240,7 +240,7 @@ namespace Microsoft.Office.Interop.Excel
             const BindingFlags inner = BindingFlags.NonPublic | BindingFlags.Instance;
             var id = (string)typeof(ExcelTable).GetProperty("RelationshipID", inner).GetValue(table);
             var ns = new XmlNamespaceManager(new NameTable());
-            ns.AddNamespace("d", Worksheet.ExcelPackage_schemaMain);
+            ns.AddNamespace("d", Worksheet.SchemaMain);
             ns.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             var node = sheet.Sheet.WorksheetXml.SelectSingleNode($"//d:tableParts/d:tablePart[@r:id='{id}']", ns);
             node?.ParentNode.RemoveChild(node);
@@ -287,7 +287,7 @@ namespace Microsoft.Office.Interop.Excel
         public void ShowAllData()
         {
             var ns = new XmlNamespaceManager(new NameTable());
-            ns.AddNamespace("d", Worksheet.ExcelPackage_schemaMain);
+            ns.AddNamespace("d", Worksheet.SchemaMain);
             foreach (XmlNode filter in table.TableXml.SelectNodes("//d:autoFilter/d:filterColumn", ns))
                 filter.ParentNode.RemoveChild(filter);
             for (int row = table.Address.Start.Row; row <= table.Address.End.Row; row++)
