@@ -273,7 +273,7 @@ namespace Microsoft.Office.Interop.Excel
             return true;
         }
 
-        /// <summary>A snapshot of the values on the clipboard, or straight to Destination.</summary>
+        /// <summary>A snapshot of the values on the clipboard.</summary>
         public object Copy(object Destination = null)
         {
             var a = First;
@@ -281,13 +281,6 @@ namespace Microsoft.Office.Interop.Excel
             for (int r = 0; r < values.GetLength(0); r++)
                 for (int c = 0; c < values.GetLength(1); c++)
                     values[r, c] = Sheet.Sheet.Cells[a.R1 + r, a.C1 + c].Value;
-            if (Destination is Range target)
-            {
-                for (int r = 0; r < values.GetLength(0); r++)
-                    for (int c = 0; c < values.GetLength(1); c++)
-                        target.Sheet.Sheet.Cells[target.Row + r, target.Column + c].Value = values[r, c];
-                return true;
-            }
             OfficeClipboard.Clear();
             OfficeClipboard.Values = values;
             return true;

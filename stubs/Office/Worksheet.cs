@@ -346,12 +346,8 @@ namespace Microsoft.Office.Interop.Excel
                 }
                 return 0;
             };
-            // A stable sort keeps rows with equal keys in their order.
-            var sorted = rows.Select((row, i) => (row, i)).OrderBy(t => t, Comparer<(object[] row, int i)>.Create((a, b) =>
-            {
-                int r = compare(a.row, b.row);
-                return r != 0 ? r : a.i.CompareTo(b.i);
-            })).Select(t => t.row).ToList();
+            // OrderBy is stable: rows with equal keys keep their order.
+            var sorted = rows.OrderBy(row => row, Comparer<object[]>.Create(compare)).ToList();
             for (int r = 0; r < sorted.Count; r++)
                 for (int c = 0; c < sorted[r].Length; c++)
                     cells[first + r, area.C1 + c].Value = sorted[r][c];
