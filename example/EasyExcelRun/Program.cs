@@ -14,7 +14,8 @@ using LanraRo.EasyExcel.Main;
 namespace EasyExcelRun
 {
     /// <summary>
-    /// Does a robot's part for one activity: EasyExcelRun &lt;Activity&gt; [Name=Value]...
+    /// Does a robot's part: EasyExcelRun &lt;Activity&gt; [Name=Value]..., a lone + between activities
+    /// running them in that order in one Excel Scope.
     /// </summary>
     public static class Program
     {
@@ -23,11 +24,19 @@ namespace EasyExcelRun
             try
             {
                 if (args.Length == 0)
-                    throw new ArgumentException("Usage: EasyExcelRun <Activity> [Name=Value]...");
-                var activity = (Activity)Activator.CreateInstance(FindActivity(args[0]));
+                    throw new ArgumentException("Usage: EasyExcelRun <Activity> [Name=Value]... [+ <Activity> [Name=Value]...]...");
                 var scope = new ExcelScope();
-                foreach (var arg in args.Skip(1))
+                var activities = new List<Activity>();
+                Activity activity = null;
+                foreach (var arg in args)
                 {
+                    if (arg == "+") { activity = null; continue; }
+                    if (activity == null)
+                    {
+                        activity = (Activity)Activator.CreateInstance(FindActivity(arg));
+                        activities.Add(activity);
+                        continue;
+                    }
                     int eq = arg.IndexOf('=');
                     if (eq <= 0) throw new ArgumentException($"Expected Name=Value, not '{arg}'.");
                     string name = arg.Substring(0, eq), value = arg.Substring(eq + 1);
@@ -35,13 +44,14 @@ namespace EasyExcelRun
                     Activity target = activity;
                     if (property == null)
                     {
-                        property = scope.GetType().GetProperty(name) ?? throw new ArgumentException($"{args[0]} has no property '{name}'.");
+                        property = scope.GetType().GetProperty(name) ?? throw new ArgumentException($"{activity.GetType().Name} has no property '{name}'.");
                         target = scope;
                     }
                     property.SetValue(target, ToProperty(property.PropertyType, value));
                 }
-                foreach (var output in Run(activity, scope))
-                    Console.WriteLine($"{output.Key}: {Show(output.Value)}");
+                foreach (var outputs in Run(scope, activities.ToArray()))
+                    foreach (var output in outputs)
+                        Console.WriteLine($"{output.Key}: {Show(output.Value)}");
                 return 0;
             }
             catch (Exception ex)
@@ -53,33 +63,37 @@ namespace EasyExcelRun
         }
 
         /// <summary>
-        /// Runs an Excel activity inside the scope's Body, any other on its own, and returns each
-        /// output by name.
+        /// Runs the Excel activities in that order inside the scope's Body, any other on its own,
+        /// and returns each activity's outputs by name.
         /// </summary>
-        public static IDictionary<string, object> Run(Activity activity, ExcelScope scope)
+        public static IList<IDictionary<string, object>> Run(ExcelScope scope, params Activity[] activities)
         {
-            var body = new Sequence();
-            var outputs = new Dictionary<string, Variable>();
-            foreach (var property in activity.GetType().GetProperties()
-                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(OutArgument<>)))
+            var results = new List<IDictionary<string, object>>();
+            var handler = (Sequence)scope.Body.Handler;
+            foreach (var activity in activities)
             {
-                var variable = (Variable)Activator.CreateInstance(typeof(Variable<>).MakeGenericType(property.PropertyType.GetGenericArguments()), property.Name);
-                body.Variables.Add(variable);
-                property.SetValue(activity, Activator.CreateInstance(property.PropertyType, variable));
-                outputs[property.Name] = variable;
+                var body = new Sequence();
+                var outputs = new Dictionary<string, Variable>();
+                foreach (var property in activity.GetType().GetProperties()
+                    .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(OutArgument<>)))
+                {
+                    var variable = (Variable)Activator.CreateInstance(typeof(Variable<>).MakeGenericType(property.PropertyType.GetGenericArguments()), property.Name);
+                    body.Variables.Add(variable);
+                    property.SetValue(activity, Activator.CreateInstance(property.PropertyType, variable));
+                    outputs[property.Name] = variable;
+                }
+                var values = new Dictionary<string, object>();
+                results.Add(values);
+                body.Activities.Add(activity);
+                body.Activities.Add(new ReadOutputs(outputs, values));
+                if (activity is ExcelActivity)
+                    handler.Activities.Add(body);
+                else
+                    WorkflowInvoker.Invoke(body);
             }
-            var values = new Dictionary<string, object>();
-            body.Activities.Add(activity);
-            body.Activities.Add(new ReadOutputs(outputs, values));
-            if (activity is ExcelActivity)
-            {
-                var handler = (Sequence)scope.Body.Handler;
-                handler.Activities.Add(body);
+            if (handler.Activities.Count > 0)
                 WorkflowInvoker.Invoke(scope);
-            }
-            else
-                WorkflowInvoker.Invoke(body);
-            return values;
+            return results;
         }
 
         private static Type FindActivity(string name)

@@ -493,10 +493,16 @@ namespace Microsoft.Office.Interop.Excel
 
         public IEnumerator GetEnumerator() => links.GetEnumerator();
 
+        /// <summary>Removes the links and keeps each cell's text, as Excel does.</summary>
         public void Delete()
         {
             foreach (var link in links)
+            {
+                // EPPlus clears the cell's value with its link.
+                object value = link.Cell.Value;
                 link.Cell.Hyperlink = null;
+                link.Cell.Value = value;
+            }
         }
     }
 

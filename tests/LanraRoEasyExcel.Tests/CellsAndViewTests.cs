@@ -1,6 +1,4 @@
 using System;
-using System.Activities;
-using System.Activities.Statements;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -55,7 +53,7 @@ namespace LanraRoEasyExcel.Tests
         {
             var file = LinkBook();
             Run(file, new RemoveHyperlink { Cell = "B7" });
-            Assert.Null(Read(file, book => book.Worksheets[1].Cells["B7"].Hyperlink));
+            Assert.Equal("|Home", Read(file, book => $"{book.Worksheets[1].Cells["B7"].Hyperlink}|{book.Worksheets[1].Cells["B7"].Text}"));
             Assert.NotNull(Read(file, book => book.Worksheets[1].Cells["C9"].Hyperlink));
         }
 
@@ -182,11 +180,7 @@ namespace LanraRoEasyExcel.Tests
                 ws.Cells["A1"].Value = "x";
                 ws.Cells["A2"].Value = 2;
             });
-            var scope = new ExcelScope { FilePath = file };
-            var body = (Sequence)scope.Body.Handler;
-            body.Activities.Add(new CopyToClipboard { Cell = "A1:A2", Delay = 0 });
-            body.Activities.Add(new PasteClipboard { Cell = "C5", Delay = 0 });
-            WorkflowInvoker.Invoke(scope);
+            InOneScope(file, new CopyToClipboard { Cell = "A1:A2" }, new PasteClipboard { Cell = "C5" });
             Assert.Equal("x,2", Read(file, book => book.Worksheets[1].Cells["C5"].Text + "," + book.Worksheets[1].Cells["C6"].Text));
         }
 

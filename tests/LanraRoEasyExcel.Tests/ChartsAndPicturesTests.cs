@@ -1,6 +1,5 @@
 using System;
 using System.Activities;
-using System.Activities.Statements;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -49,17 +48,6 @@ namespace LanraRoEasyExcel.Tests
         private static string Size(string path)
         {
             using (var image = Image.FromFile(path)) return $"{image.Width}x{image.Height}";
-        }
-
-        private static void InOneScope(string file, params Activity[] activities)
-        {
-            var scope = new ExcelScope { FilePath = file };
-            foreach (dynamic activity in activities)
-            {
-                activity.Delay = (short)0;
-                ((Sequence)scope.Body.Handler).Activities.Add(activity);
-            }
-            WorkflowInvoker.Invoke(scope);
         }
 
         #region Charts
@@ -128,7 +116,7 @@ namespace LanraRoEasyExcel.Tests
         [Fact]
         public void CopyAsPictureSavesTheRangeInTheFilesFormat()
         {
-            var image = Path.Combine(NewFolder(), "range.bmp");
+            var image = Path.Combine(NewFolder() + ".d", "range.bmp");
             var file = DrawingsBook();
             Run(file, new CopyAsPicture { Cell = "A1:B2", ImageFilePath = image });
             Assert.Equal("128x40", Size(image));

@@ -76,9 +76,9 @@ namespace LanraRoEasyExcel.Tests
         [Fact]
         public void ColumnNameAndNumber()
         {
-            Assert.Equal("AB", EasyExcelRun.Program.Run(new GetColumnName { ColumnIndex = 28 }, null)["ColumnName"]);
-            Assert.Equal(28, EasyExcelRun.Program.Run(new GetColumnNumber { ColumnName = "ab" }, null)["ColumnIndex"]);
-            Assert.ThrowsAny<ArgumentException>(() => EasyExcelRun.Program.Run(new GetColumnNumber { ColumnName = "A1" }, null));
+            Assert.Equal("AB", EasyExcelRun.Program.Run(new ExcelScope(), new GetColumnName { ColumnIndex = 28 })[0]["ColumnName"]);
+            Assert.Equal(28, EasyExcelRun.Program.Run(new ExcelScope(), new GetColumnNumber { ColumnName = "ab" })[0]["ColumnIndex"]);
+            Assert.ThrowsAny<ArgumentException>(() => EasyExcelRun.Program.Run(new ExcelScope(), new GetColumnNumber { ColumnName = "A1" })[0]);
         }
 
         [Fact]

@@ -35,7 +35,14 @@ namespace LanraRoEasyExcel.Tests
                 openXml.Delay = 0;
                 openXml.FilePath = file;
             }
-            return EasyExcelRun.Program.Run(activity, new ExcelScope { FilePath = file, FilePassword = password });
+            return EasyExcelRun.Program.Run(new ExcelScope { FilePath = file, FilePassword = password }, activity)[0];
+        }
+
+        /// <summary>Runs Excel activities in that order in one Excel Scope on the file, with Delay 0.</summary>
+        internal static void InOneScope(string file, params ExcelActivity[] activities)
+        {
+            foreach (var activity in activities) activity.Delay = 0;
+            EasyExcelRun.Program.Run(new ExcelScope { FilePath = file }, activities);
         }
 
         internal static T Read<T>(string file, Func<ExcelWorkbook, T> read, string password = null)

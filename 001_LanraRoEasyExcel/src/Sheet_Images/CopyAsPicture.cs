@@ -90,9 +90,9 @@ namespace LanraRo.EasyExcel.Sheet_Images
                     // matches the range.
                     ChartObject chartView = chartObjects.Add(0, 0, cells.Width, cells.Height);
                     chartView.Chart.Paste();
-                    // The export format is the text after the first dot, in upper case. For
+                    // The export format is the text after the last dot, in upper case. For
                     // example, "report.png" gives "PNG".
-                    chartView.Chart.Export(strImage, strImage.Substring(strImage.IndexOf(".") + 1).ToUpper(), missValue);                    
+                    chartView.Chart.Export(strImage, strImage.Substring(strImage.LastIndexOf(".") + 1).ToUpper(), missValue);                    
                     chartView.Delete();
                 }
 
