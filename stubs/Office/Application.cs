@@ -6,9 +6,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Microsoft.Win32;
 using OfficeOpenXml;
+using OfficeOpenXml.Table;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -68,7 +70,10 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Workbooks(Application application) { this.application = application; }
 
-        /// <summary>Loads the file, decrypting it with Password when one is given.</summary>
+        /// <summary>
+        /// Loads the file, decrypting it with Password when one is given. A write-reserved file opens
+        /// read-only unless WriteResPassword is its modify password.
+        /// </summary>
         public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null,
             object Password = null, object WriteResPassword = null, object IgnoreReadOnlyRecommended = null,
             object Origin = null, object Delimiter = null, object Editable = null, object Notify = null,
@@ -88,9 +93,22 @@ namespace Microsoft.Office.Interop.Excel
                 throw new UnauthorizedAccessException("The password you supplied is not correct, or the file is not a workbook Excel can open.", ex);
             }
             var workbook = new Workbook(application, package, password);
+            var ns = new XmlNamespaceManager(new NameTable());
+            ns.AddNamespace("d", Worksheet.SchemaMain);
+            var reserved = package.Workbook.WorkbookXml.SelectSingleNode("//d:fileSharing/@reservationPassword", ns)?.Value;
+            workbook.ReadOnly = reserved != null && !(WriteResPassword is string modify && string.Equals(Hash(modify), reserved, StringComparison.OrdinalIgnoreCase));
             Open_.Add(workbook);
             application.ActiveWorkbook = workbook;
             return workbook;
+        }
+
+        /// <summary>The 16-bit password hash that the file format keeps for a modify password.</summary>
+        private static string Hash(string password)
+        {
+            int hash = 0;
+            for (int i = password.Length - 1; i >= -1; i--)
+                hash = ((hash >> 14) & 1 | (hash << 1) & 0x7fff) ^ (i >= 0 ? password[i] : password.Length ^ 0xCE4B);
+            return hash.ToString("X4");
         }
     }
 
@@ -103,13 +121,15 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbook(Application application, ExcelPackage package, string password)
         {
             Application = application;
-            Package = package;
+            Package = KeepFilterButtons(package);
             file = package.File.FullName;
             this.password = password;
             Worksheets = new Sheets(this);
         }
 
         internal ExcelPackage Package { get; private set; }
+
+        internal bool ReadOnly { get; set; }
 
         public Application Application { get; }
 
@@ -141,9 +161,13 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Activate() => Application.ActiveWorkbook = this;
 
-        /// <summary>Writes the workbook to its file, encrypted again when it was opened with a password.</summary>
+        /// <summary>
+        /// Writes the workbook to its file, encrypted again when it was opened with a password; a
+        /// read-only workbook fails.
+        /// </summary>
         public void Save()
         {
+            if (ReadOnly) throw new UnauthorizedAccessException($"Cannot save '{Path.GetFileName(file)}': it was opened read-only.");
             var live = sheets.Values.Where(w => Package.Workbook.Worksheets.Contains(w.Sheet)).ToList();
             var bytes = string.IsNullOrEmpty(password) ? Package.GetAsByteArray() : Package.GetAsByteArray(password);
             File.WriteAllBytes(file, bytes);
@@ -153,7 +177,26 @@ namespace Microsoft.Office.Interop.Excel
             var reloaded = string.IsNullOrEmpty(password) ? new ExcelPackage(stream) : new ExcelPackage(stream, password);
             sheets = live.ToDictionary(w => w.Sheet = reloaded.Workbook.Worksheets[w.Sheet.Name]);
             Package.Dispose();
-            Package = reloaded;
+            Package = KeepFilterButtons(reloaded);
+        }
+
+        /// <summary>
+        /// EPPlus gives every table it loads filter buttons: a table whose saved part has none loses
+        /// them again here.
+        /// </summary>
+        private static ExcelPackage KeepFilterButtons(ExcelPackage package)
+        {
+            const BindingFlags inner = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (var table in package.Workbook.Worksheets.SelectMany(s => s.Tables))
+            {
+                var part = typeof(ExcelTable).GetProperty("Part", inner).GetValue(table);
+                var saved = new XmlDocument();
+                saved.Load((Stream)part.GetType().GetMethod("GetStream", inner, null, Type.EmptyTypes, null).Invoke(part, null));
+                var node = table.TableXml.DocumentElement["autoFilter", Worksheet.SchemaMain];
+                if (saved.DocumentElement["autoFilter", Worksheet.SchemaMain] == null)
+                    node?.ParentNode.RemoveChild(node);
+            }
+            return package;
         }
 
         /// <summary>Saves only when SaveChanges is true.</summary>

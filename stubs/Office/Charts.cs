@@ -180,9 +180,10 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Height in points.</summary>
         public float Height => Pictures.Size(sheet, drawing).Height * 0.75f;
 
+        /// <summary>Only on the active sheet, as in Excel.</summary>
         public object Select(object Replace = null)
         {
-            sheet.Activate();
+            if (sheet.Book.ActiveSheet != sheet) throw new InvalidOperationException("Select method of Shape class failed");
             return true;
         }
 

@@ -193,13 +193,14 @@ namespace Microsoft.Office.Interop.Excel
 
         #region State
 
-        /// <summary>True when every cell lies in a merged area.</summary>
-        public bool MergeCells
+        /// <summary>True when every cell lies in a merged area, false when none does, else null.</summary>
+        public dynamic MergeCells
         {
             get
             {
                 var merged = Sheet.Sheet.MergedCells.Where(m => m != null).Select(m => new ExcelAddress(m)).ToList();
-                return CellAddresses().All(c => merged.Any(m => c.Row >= m.Start.Row && c.Row <= m.End.Row && c.Column >= m.Start.Column && c.Column <= m.End.Column));
+                var inMerged = CellAddresses().Select(c => merged.Any(m => c.Row >= m.Start.Row && c.Row <= m.End.Row && c.Column >= m.Start.Column && c.Column <= m.End.Column)).Distinct().ToList();
+                return inMerged.Count == 1 ? inMerged[0] : (object)null;
             }
         }
 
@@ -348,9 +349,9 @@ namespace Microsoft.Office.Interop.Excel
 
         #endregion
 
-        /// <summary>A System.Drawing.Color or an OLE colour.</summary>
+        /// <summary>An OLE colour; a System.Drawing.Color does not cross COM, as Excel's colours are numbers.</summary>
         internal static Color ToColor(object value) =>
-            ColorTranslator.FromOle(value is Color color ? ColorTranslator.ToOle(color) : Convert.ToInt32(value));
+            value is Color ? throw new ArgumentException("Type 'System.Drawing.Color' cannot be marshaled to a VARIANT.") : ColorTranslator.FromOle(Convert.ToInt32(value));
     }
 
     public class Borders

@@ -157,7 +157,7 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Tab(Worksheet sheet) { this.sheet = sheet; }
 
-        /// <summary>A System.Drawing.Color or an OLE colour.</summary>
+        /// <summary>An OLE colour.</summary>
         public object Color
         {
             get => ColorTranslator.ToOle(sheet.Sheet.TabColor);
@@ -231,7 +231,8 @@ namespace Microsoft.Office.Interop.Excel
 
         public ListColumns ListColumns => new ListColumns(this);
 
-        public AutoFilter AutoFilter => new AutoFilter(sheet, table);
+        /// <summary>Null when the table's filter buttons are off.</summary>
+        public AutoFilter AutoFilter => table.TableXml.DocumentElement["autoFilter", Worksheet.SchemaMain] != null ? new AutoFilter(sheet, table) : null;
 
         /// <summary>Deletes the table and its cells' contents.</summary>
         public void Delete()

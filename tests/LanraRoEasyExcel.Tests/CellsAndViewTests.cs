@@ -95,6 +95,7 @@ namespace LanraRoEasyExcel.Tests
             var file = Make(ws => ws.Cells["B2:C3"].Merge = true);
             Assert.Equal(true, Run(file, new IsMergedCell { Cell = "C3" })["Result"]);
             Assert.Equal(false, Run(file, new IsMergedCell { Cell = "D3" })["Result"]);
+            Assert.Equal(false, Run(file, new IsMergedCell { Cell = "C3:D3" })["Result"]);
         }
 
         [Fact]

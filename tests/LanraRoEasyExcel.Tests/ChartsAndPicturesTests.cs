@@ -97,7 +97,13 @@ namespace LanraRoEasyExcel.Tests
         {
             var pptx = Path.Combine(NewFolder() + ".pptx");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Slides.pptx"), pptx);
+            // A presentation the user has open in PowerPoint stays open.
+            var users = new Microsoft.Office.Interop.PowerPoint.Application();
+            File.Copy(pptx, pptx + ".pptx");
+            users.Presentations.Open(pptx + ".pptx");
             Run(DrawingsBook(), new ChartEmbedToPowerPoint { ChartIndex = 2, PptFile = pptx, SlideIndex = 2, ChartLeft = 10, ChartTop = 20, ChartWidth = 300 });
+            Assert.Equal(1, users.Presentations.Count);
+            users.Quit();
             using (var document = PresentationDocument.Open(pptx, false))
             {
                 var slides = document.PresentationPart.SlideParts.OrderBy(s => s.Uri.ToString()).ToList();
@@ -123,6 +129,9 @@ namespace LanraRoEasyExcel.Tests
             using (var picture = Image.FromFile(image))
                 Assert.Equal(System.Drawing.Imaging.ImageFormat.Bmp, picture.RawFormat);
             Assert.Equal("Sheet1", Read(file, book => string.Join(",", book.Worksheets.Select(w => w.Name))));
+            // With no image path the picture stays on the clipboard.
+            InOneScope(file, new CopyAsPicture { Cell = "A1:B2" }, new PasteClipboard { Cell = "H2" });
+            Assert.Equal("Chart 1,Picture 2,Chart 3,Picture 4", Drawings(file));
         }
 
         [Fact]

@@ -40,6 +40,15 @@ namespace LanraRoEasyExcel.Tests
             Assert.Equal(7, Run(file, new FindLastRow(), "secret")["RowIndex"]);
             Assert.ThrowsAny<Exception>(() => Run(file, new FindLastRow(), "wrong"));
             Assert.ThrowsAny<Exception>(() => Run(file, new FindLastRow()));
+            // A write-reserved workbook (D81B is the file format's hash of "modify") saves with its modify password alone.
+            var reserved = Make(ws =>
+            {
+                var xml = ws.Workbook.WorkbookXml;
+                var sharing = (System.Xml.XmlElement)xml.DocumentElement.PrependChild(xml.CreateElement("fileSharing", xml.DocumentElement.NamespaceURI));
+                sharing.SetAttribute("reservationPassword", "D81B");
+            });
+            EasyExcelRun.Program.Run(new ExcelScope { FilePath = reserved, ModifyPassword = "modify" }, new TabColor { Tab_Color = Color.Red, Delay = 0 });
+            Assert.Equal(Color.Red.ToArgb(), Read(reserved, book => book.Worksheets[1].TabColor.ToArgb()));
         }
 
         [Fact]
@@ -140,9 +149,13 @@ namespace LanraRoEasyExcel.Tests
         [Fact]
         public void DeleteRowsTakesNumbersAndRanges()
         {
-            var file = Make(ws => { for (int row = 1; row <= 6; row++) ws.Cells[row, 1].Value = "r" + row; });
+            string SixRows() => Make(ws => { for (int row = 1; row <= 6; row++) ws.Cells[row, 1].Value = "r" + row; });
+            var file = SixRows();
             Run(file, new DeleteRows { RowRange = new InArgument<string[]>(new[] { "2", "4:5" }) });
             Assert.Equal("r1,r3,r6", Column(file));
+            file = SixRows();
+            Run(file, new DeleteRows { RowRange = new InArgument<string[]>(new[] { "2", "2:3" }) });
+            Assert.Equal("r1,r4,r5,r6", Column(file));
         }
 
         [Fact]

@@ -16,14 +16,15 @@ namespace LanraRoEasyExcel.Tests
 {
     public class TablesAndAddInsTests
     {
-        /// <summary>Table Fruit at A1:B5 and table Cars at D1:E3; a filter on Fruit hides rows 3 and 5.</summary>
+        /// <summary>Table Fruit at A1:B5 and table Cars at D1:E3; a filter on Fruit hides rows 3 and 5, Cars has no filter buttons.</summary>
         private static string TablesBook(bool filtered = false) => Make(ws =>
         {
             ws.Cells["A1"].LoadFromArrays(new[] { new object[] { "Name", "Kind" }, new object[] { "apple", "a" }, new object[] { "pear", "b" }, new object[] { "plum", "a" }, new object[] { "kiwi", "b" } });
             ws.Cells["D1"].LoadFromArrays(new[] { new object[] { "Make", "Year" }, new object[] { "Fiat", 2001 }, new object[] { "Ford", 1999 } });
             var fruit = ws.Tables.Add(ws.Cells["A1:B5"], "Fruit");
-            ws.Tables.Add(ws.Cells["D1:E3"], "Cars");
+            var cars = ws.Tables.Add(ws.Cells["D1:E3"], "Cars");
             if (!filtered) return;
+            cars.ShowFilter = false;
             var autoFilter = (XmlElement)fruit.TableXml.GetElementsByTagName("autoFilter")[0];
             autoFilter.InnerXml = "<filterColumn colId=\"1\"><filters><filter val=\"a\"/></filters></filterColumn>";
             ws.Row(3).Hidden = ws.Row(5).Hidden = true;
@@ -78,6 +79,7 @@ namespace LanraRoEasyExcel.Tests
                 Assert.Equal("", HiddenRows(file));
                 Assert.Equal(0, Read(file, book => book.Worksheets[1].Tables["Fruit"].TableXml.GetElementsByTagName("filterColumn").Count));
             }
+            Assert.Equal(true, Run(TablesBook(filtered: true), new RemoveFilter { TableIndex = 2 })["ExecutionResult"]);
         }
 
         [Fact]

@@ -55,8 +55,8 @@ namespace LanraRo.EasyExcel.AddIns
             foreach (Microsoft.Office.Interop.Excel.AddIn addin in xlWorkBook.Application.AddIns)
             {
                 // The key is the add-in name and the value is the Installed flag as text, "True"
-                // or "False". A repeated name makes Add throw, so AddinsList is then not set.
-                lstAddins.Add(addin.Name,addin.Installed.ToString());
+                // or "False". A repeated name keeps the last add-in's flag.
+                lstAddins[addin.Name] = addin.Installed.ToString();
             }
 
             return lstAddins;

@@ -72,8 +72,8 @@ namespace LanraRo.EasyExcel.Base
         {
             InitApp();
 
-            // Open's fifth parameter is the open password and its sixth the modify password. A
-            // modify password is used only together with an open password.
+            // Open's fifth parameter is the open password and its sixth the modify password, which
+            // is passed whenever it is given.
             if (!string.IsNullOrEmpty(strPassword) && !string.IsNullOrEmpty(strModiPassword))
             {
                 xlWorkBook = xlApp.Workbooks.Open(strFilePath, misValue, misValue, misValue, strPassword,
@@ -85,8 +85,8 @@ namespace LanraRo.EasyExcel.Base
                     misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
             }
             else
-                xlWorkBook = xlApp.Workbooks.Open(strFilePath, misValue, misValue, misValue, misValue, misValue,
-                    misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
+                xlWorkBook = xlApp.Workbooks.Open(strFilePath, misValue, misValue, misValue, misValue,
+                    string.IsNullOrEmpty(strModiPassword) ? misValue : strModiPassword, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
             // Set only after Open succeeds, so cleanup can tell whether a workbook exists.
             IsWorkBookOpened = true;
         }

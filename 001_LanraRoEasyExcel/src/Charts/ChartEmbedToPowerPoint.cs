@@ -141,8 +141,8 @@ public class ChartEmbedToPowerPoint : BaseActivity
         ShapeRange chtShp = null;
         try
         {
-            // PowerPoint is started by class id through late activation, creating a separate
-            // application instance that this method must quit itself.
+            // PowerPoint runs as a single instance, so this attaches to the user's PowerPoint when
+            // it is open and starts it otherwise.
             pptApp = new Application();
 
             // Opened with ReadOnly, Untitled and WithWindow all false, so the file can be saved in
@@ -199,13 +199,14 @@ public class ChartEmbedToPowerPoint : BaseActivity
                 // the activity ends.
                 Clipboard.Clear();
             }
-            // Close and Quit run on both paths, and the COM references are released so the
+            // Close runs on both paths, and Quit only when no other presentation is open, so a
+            // user's own presentations stay open. The COM references are released so the
             // PowerPoint process can exit.
             pres.Close();
             if (Marshal.IsComObject(pres)) Marshal.ReleaseComObject(pres);
             pres = null;
                 
-            pptApp.Quit();
+            if (pptApp.Presentations.Count == 0) pptApp.Quit();
             if (Marshal.IsComObject(pptApp)) Marshal.ReleaseComObject(pptApp);
             pptApp = null;
         }
@@ -221,7 +222,7 @@ public class ChartEmbedToPowerPoint : BaseActivity
             }
             if (pptApp != null)
             {
-                pptApp.Quit();
+                if (pptApp.Presentations.Count == 0) pptApp.Quit();
                 if (Marshal.IsComObject(pptApp)) Marshal.ReleaseComObject(pptApp);
                 pptApp = null;
             }

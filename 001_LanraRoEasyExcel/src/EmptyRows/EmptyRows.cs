@@ -82,8 +82,8 @@ namespace LanraRo.EasyExcel.EmptyRows
             Range excelRange = xlWorkSheet.UsedRange;
 
             // Rows are counted relative to UsedRange, so the start index is an offset inside that
-            // range; when it is not smaller than the row count nothing is checked or deleted.
-            if (intStartRow < excelRange.Rows.Count)
+            // range; when it is larger than the row count nothing is checked or deleted.
+            if (intStartRow <= excelRange.Rows.Count)
             {
                 do
                 {                    
@@ -184,9 +184,9 @@ namespace LanraRo.EasyExcel.EmptyRows
             InitWorkSheet();
             Range excelRange = xlWorkSheet.UsedRange;
 
-            // As with the delete step, the start index counts within UsedRange, and a start at or
-            // past its row count returns an empty list.
-            if (intStartRow < excelRange.Rows.Count)
+            // As with the delete step, the start index counts within UsedRange, and a start past
+            // its row count returns an empty list.
+            if (intStartRow <= excelRange.Rows.Count)
             {
                 for (long lngRow = intStartRow; lngRow <= excelRange.Rows.Count; lngRow++)
                 {

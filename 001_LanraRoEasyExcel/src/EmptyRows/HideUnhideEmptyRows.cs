@@ -84,9 +84,9 @@ public class HideUnhideEmptyRows : BaseActivity
         InitWorkSheet();
 
         Range usedRange = xlWorkSheet.UsedRange;
-        // Strict less-than means a start row equal to the used range's row count does nothing,
-        // even though the loop below would include that last row.
-        if (intStartRow < usedRange.Rows.Count)
+        // A start row equal to the used range's row count checks that last row, as the loop
+        // below includes it.
+        if (intStartRow <= usedRange.Rows.Count)
         {
             // Row is relative to the used range, so if the used range begins at sheet row 3, row 1
             // here is sheet row 3.

@@ -66,11 +66,11 @@ namespace LanraRo.EasyExcel.Sheet_Images
 
             if (cells != null)
             {
-                // The folder of the image path is created here if it is missing, so the export has
-                // somewhere to write.
-                var dir = new FileInfo(strImage).DirectoryName;
+                // The folder of an image path that is given is created here if it is missing, so the
+                // export has somewhere to write.
+                var dir = string.IsNullOrEmpty(strImage) ? null : new FileInfo(strImage).DirectoryName;
 
-                if (!Directory.Exists(dir))
+                if (dir != null && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }

@@ -63,9 +63,9 @@ namespace LanraRo.EasyExcel.Sheet_Images
 
             var shapes = xlWorkSheet.Shapes;
 
-            // The index must not be larger than the number of shapes. An empty sheet or a larger
+            // The index must lie between 1 and the number of shapes. An empty sheet or another
             // index gives false and writes a console message.
-            if (shapes != null && shapes.Count > 0 && shapes.Count >= intIndex)
+            if (shapes != null && shapes.Count > 0 && shapes.Count >= intIndex && intIndex > 0)
             {
                 // A shape counts as an image only when its name contains "PICTURE", in any letter
                 // case. For example, "Picture 3" is true and "Rectangle 1" is false.

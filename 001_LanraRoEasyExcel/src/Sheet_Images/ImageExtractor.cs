@@ -68,7 +68,10 @@ namespace LanraRo.EasyExcel.Sheet_Images
             {
                 var fileName = string.Empty;
                 // One temporary worksheet is shared by all exports and deleted once the loop ends.
+                // Adding it makes it active, so the picture sheet is activated again, as a shape
+                // can be selected only on the active sheet.
                 var excelAppChart = (Worksheet)xlWorkBook.Worksheets.Add();
+                xlWorkSheet.Activate();
                 for (int intIndex = 1; intIndex <= shapes.Count; intIndex++)
                 {
                     // The name uses the shape's position among all shapes, so the numbers can have

@@ -84,10 +84,11 @@ namespace LanraRo.EasyExcel.Sheets
                 }
             }
 
-            // Rows are deleted one by one in ascending order. Each deletion moves the rows beneath
-            // it up by one, so the index is reduced by the number already deleted. For {3,5}, row
-            // 3 is deleted first, and the old row 5 is then deleted at index 4.
-            foreach (long rNum in rowNums.OrderBy(a=>a))
+            // Rows are deleted one by one in ascending order, each row once even when entries
+            // overlap. Each deletion moves the rows beneath it up by one, so the index is reduced by
+            // the number already deleted. For {3,5}, row 3 is deleted first, and the old row 5 is
+            // then deleted at index 4.
+            foreach (long rNum in rowNums.Distinct().OrderBy(a=>a))
             {
                 range.Cells[rNum-count,1].EntireRow.Delete();
                 count = count + 1;

@@ -78,9 +78,9 @@ namespace LanraRo.EasyExcel.Sheets
             InitWorkSheet();
 
             Range xlRange = xlWorkSheet.UsedRange;
-            // The test is strict. When the start index equals the row count of the used range,
-            // nothing is scanned and the result is empty.
-            if (intStartRow < xlRange.Rows.Count)
+            // When the start index equals the row count of the used range, that last row is still
+            // scanned; a start past it gives an empty result.
+            if (intStartRow <= xlRange.Rows.Count)
             {
                 for (Int64 iRow = intStartRow; iRow <= xlRange.Rows.Count; iRow++)
                 {

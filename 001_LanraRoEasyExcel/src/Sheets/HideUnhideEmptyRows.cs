@@ -81,9 +81,9 @@ namespace LanraRo.EasyExcel.Sheets
             InitWorkSheet();
 
             Range xlRange = xlWorkSheet.UsedRange;
-            // The test is strict, so a start index equal to the row count scans nothing and never
-            // saves.
-            if (intStartRow < xlRange.Rows.Count)
+            // A start index equal to the row count still scans that last row; one past it scans
+            // nothing and never saves.
+            if (intStartRow <= xlRange.Rows.Count)
             {
                 for (Int64 iRow = intStartRow; iRow <= xlRange.Rows.Count; iRow++)
                 {

@@ -67,9 +67,9 @@ namespace LanraRo.EasyExcel.Sheets
             Range rngCell = GetSheetRange(strCell);
             if (rngCell!=null)
             {
-                // MergeCells is read from the resolved range and passed straight to the Result
-                // output.
-                blnResult = rngCell.MergeCells;
+                // MergeCells is true when every cell is merged and null when only some are, which
+                // gives false.
+                blnResult = rngCell.MergeCells == true;
             }
 
             return blnResult;

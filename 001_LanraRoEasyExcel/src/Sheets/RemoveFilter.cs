@@ -70,14 +70,15 @@ namespace LanraRo.EasyExcel.Sheets
 
             if (tables !=null && intTable>0)
             {
-                // ListObjects is indexed from 1, matching the TableIndex description.
-                tables[intTable].AutoFilter.ShowAllData();
+                // ListObjects is indexed from 1, matching the TableIndex description. A table whose
+                // filter buttons are off has no AutoFilter and nothing to show.
+                tables[intTable].AutoFilter?.ShowAllData();
             }
             else
             {
                 foreach (ListObject table in tables)
                 {
-                    table.AutoFilter.ShowAllData();
+                    table.AutoFilter?.ShowAllData();
                 }
             }
 

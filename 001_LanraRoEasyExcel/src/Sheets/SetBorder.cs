@@ -93,7 +93,7 @@ namespace LanraRo.EasyExcel.Sheets
                         sheetRange.Borders[XlBordersIndex.xlEdgeBottom].Weight = dblBorderWeight;
                     }
                     sheetRange.Borders[XlBordersIndex.xlEdgeBottom].LineStyle = LineStyle;
-                    sheetRange.Borders[XlBordersIndex.xlEdgeBottom].Color = colBorderColor;
+                    sheetRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(colBorderColor);
                 }
 
                 if (Presets == BorderEnum.Top || Presets == BorderEnum.OutsideBorders)
@@ -103,7 +103,7 @@ namespace LanraRo.EasyExcel.Sheets
                         sheetRange.Borders[XlBordersIndex.xlEdgeTop].Weight = dblBorderWeight;
                     }
                     sheetRange.Borders[XlBordersIndex.xlEdgeTop].LineStyle = LineStyle;
-                    sheetRange.Borders[XlBordersIndex.xlEdgeTop].Color = colBorderColor;
+                    sheetRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(colBorderColor);
                 }
 
                 if (Presets == BorderEnum.Left || Presets == BorderEnum.OutsideBorders)
@@ -113,7 +113,7 @@ namespace LanraRo.EasyExcel.Sheets
                         sheetRange.Borders[XlBordersIndex.xlEdgeLeft].Weight = dblBorderWeight;
                     }
                     sheetRange.Borders[XlBordersIndex.xlEdgeLeft].LineStyle = LineStyle;
-                    sheetRange.Borders[XlBordersIndex.xlEdgeLeft].Color = colBorderColor;
+                    sheetRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(colBorderColor);
                 }
 
                 if (Presets == BorderEnum.Right || Presets == BorderEnum.OutsideBorders)
@@ -123,7 +123,7 @@ namespace LanraRo.EasyExcel.Sheets
                         sheetRange.Borders[XlBordersIndex.xlEdgeRight].Weight = dblBorderWeight;
                     }
                     sheetRange.Borders[XlBordersIndex.xlEdgeRight].LineStyle = LineStyle;
-                    sheetRange.Borders[XlBordersIndex.xlEdgeRight].Color = colBorderColor;
+                    sheetRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(colBorderColor);
                 }
                 // Clears the four edges and both inside lines. Weight and colour are ignored for
                 // this preset.
@@ -145,7 +145,7 @@ namespace LanraRo.EasyExcel.Sheets
                         sheetRange.Borders.Weight = dblBorderWeight;
                     }
                     sheetRange.Borders.LineStyle = LineStyle;
-                    sheetRange.Borders.Color = colBorderColor;
+                    sheetRange.Borders.Color = ColorTranslator.ToOle(colBorderColor);
                 }
             }
 

@@ -113,7 +113,9 @@ namespace LanraRo.EasyExcel.Sheets
             Range rngColumns = null;
             int tblIndex = 0;
 
-            
+            // The table of an earlier run is dropped, so a name that is not found fails instead of
+            // sorting that table again.
+            tblExcel = null;
             base.InitWorkSheet();
 
             for (int i = 1, loopTo = xlWorkSheet.ListObjects.Count; i <= loopTo; i++)

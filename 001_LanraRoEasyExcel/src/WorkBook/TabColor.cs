@@ -55,9 +55,9 @@ namespace LanraRo.EasyExcel.WorkBook
             //Init WorkSheet
             //Noted: Method InitWorkSheet over Interop library
             InitWorkSheet();
-            // Interop sheets are 1-based and Tab.Color is a COM property, so a
-            // System.Drawing.Color value is handed straight through to Excel.
-            xlWorkSheet.Tab.Color = crTab;
+            // Interop sheets are 1-based and Tab.Color is a COM property that takes an OLE colour
+            // number, so the System.Drawing.Color value is translated first.
+            xlWorkSheet.Tab.Color = ColorTranslator.ToOle(crTab);
 
             //Save WorkBook
             SaveWorkBook(true);
