@@ -193,14 +193,14 @@ namespace Microsoft.Office.Interop.Excel
 
         #region State
 
-        /// <summary>True when every cell lies in a merged area, false when none does, else null.</summary>
+        /// <summary>True when every cell lies in a merged area, false when none does, else Null (DBNull).</summary>
         public dynamic MergeCells
         {
             get
             {
                 var merged = Sheet.Sheet.MergedCells.Where(m => m != null).Select(m => new ExcelAddress(m)).ToList();
                 var inMerged = CellAddresses().Select(c => merged.Any(m => c.Row >= m.Start.Row && c.Row <= m.End.Row && c.Column >= m.Start.Column && c.Column <= m.End.Column)).Distinct().ToList();
-                return inMerged.Count == 1 ? inMerged[0] : (object)null;
+                return inMerged.Count == 1 ? inMerged[0] : (object)DBNull.Value;
             }
         }
 

@@ -82,8 +82,8 @@ namespace LanraRo.EasyExcel.EmptyRows
             Range excelRange = xlWorkSheet.UsedRange;
 
             // Rows are counted relative to UsedRange, so the start index is an offset inside that
-            // range; when it is larger than the row count nothing is checked or deleted.
-            if (intStartRow <= excelRange.Rows.Count)
+            // range; when it is not smaller than the row count nothing is checked or deleted.
+            if (intStartRow < excelRange.Rows.Count)
             {
                 do
                 {                    

@@ -67,9 +67,9 @@ namespace LanraRo.EasyExcel.Sheets
             Range rngCell = GetSheetRange(strCell);
             if (rngCell!=null)
             {
-                // MergeCells is true when every cell is merged and null when only some are, which
-                // gives false.
-                blnResult = rngCell.MergeCells == true;
+                // MergeCells is true when every cell is merged and Null (DBNull) when only some are,
+                // which gives false.
+                blnResult = rngCell.MergeCells is true;
             }
 
             return blnResult;
