@@ -93,10 +93,8 @@ namespace Microsoft.Office.Interop.Excel
                 throw new UnauthorizedAccessException("The password you supplied is not correct, or the file is not a workbook Excel can open.", ex);
             }
             var workbook = new Workbook(application, package, password);
-            var ns = new XmlNamespaceManager(new NameTable());
-            ns.AddNamespace("d", Worksheet.SchemaMain);
-            var reserved = package.Workbook.WorkbookXml.SelectSingleNode("//d:fileSharing/@reservationPassword", ns)?.Value;
-            workbook.ReadOnly = reserved != null && !(WriteResPassword is string modify && string.Equals(Hash(modify), reserved, StringComparison.OrdinalIgnoreCase));
+            var reserved = package.Workbook.WorkbookXml.DocumentElement["fileSharing", Worksheet.SchemaMain]?.GetAttribute("reservationPassword");
+            workbook.ReadOnly = !string.IsNullOrEmpty(reserved) && !(WriteResPassword is string modify && string.Equals(Hash(modify), reserved, StringComparison.OrdinalIgnoreCase));
             Open_.Add(workbook);
             application.ActiveWorkbook = workbook;
             return workbook;
@@ -105,6 +103,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>The 16-bit password hash that the file format keeps for a modify password.</summary>
         private static string Hash(string password)
         {
+            // Each character from the last, then the length with 0xCE4B, each after a 15-bit left rotation.
             int hash = 0;
             for (int i = password.Length - 1; i >= -1; i--)
                 hash = ((hash >> 14) & 1 | (hash << 1) & 0x7fff) ^ (i >= 0 ? password[i] : password.Length ^ 0xCE4B);
