@@ -41,7 +41,7 @@ namespace LanraRo.EasyExcel.AddIns
             set;
         }
 
-        private string strAddins { get; set; }
+        private string strAddInsName { get; set; }
 
         /// <summary>
         /// Executing the activity
@@ -52,8 +52,8 @@ namespace LanraRo.EasyExcel.AddIns
             try
             {
                 InitContextVariables(context);
-                strAddins = AddInsName.Get(context);
-                Result.Set(context, DoGetAllAddins());
+                strAddInsName = AddInsName.Get(context);
+                Result.Set(context, DoExistsAddIns());
                 EndExecution();
             }
             catch (Exception ex)
@@ -63,7 +63,7 @@ namespace LanraRo.EasyExcel.AddIns
             }
         }
 
-        private bool DoGetAllAddins()
+        private bool DoExistsAddIns()
         {
             bool blnExists = false;
             // Every add-in the application lists is checked, whether it is installed or not.
@@ -71,7 +71,7 @@ namespace LanraRo.EasyExcel.AddIns
             {
                 // Both names are upper-cased so the match ignores case, e.g. "solver.xlam" matches
                 // "SOLVER.XLAM".
-                if (addin.Name.ToUpper() == strAddins.ToUpper())
+                if (addin.Name.ToUpper() == strAddInsName.ToUpper())
                 {
                     blnExists = true;
                     // The first match ends the search; no match or an empty collection leaves the

@@ -11,9 +11,6 @@ namespace LanraRo.EasyExcel.Base
     /// </summary>
     public abstract class BaseActivity : ExcelActivity
     {
-        //Local Variables
-        private string varSheetName { get; set; }
-
         /// <summary>
         /// Order matters: strSheetName must be set before InitContextVariables opens the workbook
         /// context.

@@ -45,7 +45,7 @@ namespace LanraRo.EasyExcel.Base
         protected string strFilePath { get; set; }
         protected string strSheetName { get; set; }
         protected string strPassword { get; set; }
-        protected string strModiPassword { get; set; }
+        protected string strModifyPassword { get; set; }
         protected bool IsVisible { get; set; }
 
         protected void InitApp()
@@ -64,7 +64,7 @@ namespace LanraRo.EasyExcel.Base
         {
             strFilePath = FilePath.Get(context);
             strPassword = FilePassword.Get(context);
-            strModiPassword = ModifyPassword.Get(context);
+            strModifyPassword = ModifyPassword.Get(context);
             IsVisible = Visible.Get(context);
         }
 
@@ -74,10 +74,10 @@ namespace LanraRo.EasyExcel.Base
 
             // Open's fifth parameter is the open password and its sixth the modify password, which
             // is passed whenever it is given.
-            if (!string.IsNullOrEmpty(strPassword) && !string.IsNullOrEmpty(strModiPassword))
+            if (!string.IsNullOrEmpty(strPassword) && !string.IsNullOrEmpty(strModifyPassword))
             {
                 xlWorkBook = xlApp.Workbooks.Open(strFilePath, misValue, misValue, misValue, strPassword,
-                    strModiPassword, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
+                    strModifyPassword, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
             }
             else if (!string.IsNullOrEmpty(strPassword))
             {
@@ -86,7 +86,7 @@ namespace LanraRo.EasyExcel.Base
             }
             else
                 xlWorkBook = xlApp.Workbooks.Open(strFilePath, misValue, misValue, misValue, misValue,
-                    string.IsNullOrEmpty(strModiPassword) ? misValue : strModiPassword, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
+                    string.IsNullOrEmpty(strModifyPassword) ? misValue : strModifyPassword, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue, misValue);
             // Set only after Open succeeds, so cleanup can tell whether a workbook exists.
             IsWorkBookOpened = true;
         }
@@ -108,10 +108,10 @@ namespace LanraRo.EasyExcel.Base
                 xlApp = null;
             }
             
-            ClearnGarbage();
+            CollectGarbage();
         }
 
-        private void ClearnGarbage()
+        private void CollectGarbage()
         {
             // Collecting and waiting for finalizers frees the remaining runtime callable wrappers,
             // which lets the Excel process exit.

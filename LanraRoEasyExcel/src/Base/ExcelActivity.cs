@@ -189,7 +189,7 @@ namespace LanraRo.EasyExcel.Base
             return objRange;
         }
 
-        protected Excel.Range GetSheetRange(string obj1, string obj2)
+        protected Excel.Range GetSheetRange(string strCell1, string strCell2)
         {
             Excel.Range objRange = null;
             try
@@ -197,7 +197,7 @@ namespace LanraRo.EasyExcel.Base
                 if (IsWorkSheetOpened)
                 {
                     // The two corners span a rectangle, e.g. "A1" and "C3" give 9 cells.
-                    objRange = xlWorkSheet.Range[obj1, obj2];
+                    objRange = xlWorkSheet.Range[strCell1, strCell2];
                 }
             }
             catch (Exception ex)
@@ -268,14 +268,14 @@ namespace LanraRo.EasyExcel.Base
                 if (System.Runtime.InteropServices.Marshal.IsComObject(xlWorkSheet)) System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkSheet);
                 xlWorkSheet = null;
             }
-            ClearnGarbage();
+            CollectGarbage();
         }
 
         /// <summary>
         /// Collecting and waiting for finalizers lets the runtime release COM wrappers, such as
         /// returned ranges, that were not released explicitly.
         /// </summary>
-        private void ClearnGarbage()
+        private void CollectGarbage()
         {
             GC.Collect();
             GC.WaitForPendingFinalizers();

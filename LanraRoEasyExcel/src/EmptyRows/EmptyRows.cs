@@ -44,7 +44,7 @@ namespace LanraRo.EasyExcel.EmptyRows
         /// <summary>
         /// Affected Rows
         /// </summary>
-        private List<long> arr_intAffectedRows { get; set; } = new List<long>();
+        private List<long> lstAffectedRows { get; set; } = new List<long>();
         #endregion 
         
         #region Protected Overwrites
@@ -56,7 +56,7 @@ namespace LanraRo.EasyExcel.EmptyRows
                 LoadWorkBookVariables(context);
                 intStartRow = StartRowIndex.Get(context);            
                 DoDeleteEmptyRows();
-                AffectedRows.Set(context, arr_intAffectedRows.ToArray());
+                AffectedRows.Set(context, lstAffectedRows.ToArray());
                 EndExecution();
             }
             catch (Exception ex)
@@ -76,7 +76,7 @@ namespace LanraRo.EasyExcel.EmptyRows
         {
             long lngRow = intStartRow;
             long lngAdjuster = 0;
-            arr_intAffectedRows = new List<long>();
+            lstAffectedRows = new List<long>();
             Range rng = null;
             InitWorkSheet();
             Range excelRange = xlWorkSheet.UsedRange;
@@ -95,7 +95,7 @@ namespace LanraRo.EasyExcel.EmptyRows
                         // Adding the number of rows already deleted turns the current position
                         // back into the original row number, for example when row 5 is deleted,
                         // the blank row that was 7 now sits at 6 and is recorded as 6 + 1 = 7.
-                        arr_intAffectedRows.Add(rng.Row + lngAdjuster);
+                        lstAffectedRows.Add(rng.Row + lngAdjuster);
                         lngAdjuster++;
                         rng.EntireRow.Delete(Type.Missing);
                     }
@@ -107,7 +107,7 @@ namespace LanraRo.EasyExcel.EmptyRows
                 while (lngRow <= excelRange.Rows.Count);
             }
             // The workbook is saved only when at least one row was deleted.
-            if (arr_intAffectedRows.Count > 0)
+            if (lstAffectedRows.Count > 0)
             {
                 SaveWorkBook(true);
             }
@@ -149,7 +149,7 @@ namespace LanraRo.EasyExcel.EmptyRows
         /// <summary>
         /// Affected Rows
         /// </summary>
-        private List<long> arr_intAffectedRows { get; set; } = new List<long>();
+        private List<long> lstAffectedRows { get; set; } = new List<long>();
         #endregion 
         
         #region Protected Overwrites
@@ -161,7 +161,7 @@ namespace LanraRo.EasyExcel.EmptyRows
                 LoadWorkBookVariables(context);
                 intStartRow = StartRowIndex.Get(context);               
                 DoFindEmptyRows();
-                AffectedRows.Set(context, arr_intAffectedRows.ToArray());
+                AffectedRows.Set(context, lstAffectedRows.ToArray());
                 EndExecution();
             }
             catch (Exception ex)
@@ -179,7 +179,7 @@ namespace LanraRo.EasyExcel.EmptyRows
         /// </summary>
         private void DoFindEmptyRows()
         {
-            arr_intAffectedRows = new List<long>();
+            lstAffectedRows = new List<long>();
             Range rng = null;
             InitWorkSheet();
             Range excelRange = xlWorkSheet.UsedRange;
@@ -195,7 +195,7 @@ namespace LanraRo.EasyExcel.EmptyRows
                     {
                         // rng.Row is the absolute sheet row, which can differ from the loop index
                         // when the used range does not begin at row 1.
-                        arr_intAffectedRows.Add(rng.Row);
+                        lstAffectedRows.Add(rng.Row);
                     }
                 }
             }

@@ -29,8 +29,8 @@ public class HideUnhideEmptyRows : BaseActivity
     private const string HideDeletePropDisplay = "Hide Delete";
     private const string HideDeletePropDesc = "Hide or Delete the rows";
 
-    private const string ActualStartRowPropDisplay = "Affected Rows";
-    private const string ActualStartRowPropDesc = "Affected Rows";
+    private const string AffectedRowsPropDisplay = "Affected Rows";
+    private const string AffectedRowsPropDesc = "Affected Rows";
 
     [Category(CategoryInput)]
     [DisplayName(HideDeletePropDisplay)]
@@ -38,9 +38,9 @@ public class HideUnhideEmptyRows : BaseActivity
     public HideDeleteEnum HideDelete
     { get; set; }
 
-    [Description(ActualStartRowPropDesc)]
+    [Description(AffectedRowsPropDesc)]
     [Category(CategoryOutput)]
-    [DisplayName(ActualStartRowPropDisplay)]
+    [DisplayName(AffectedRowsPropDisplay)]
     public OutArgument<long[]> AffectedRows
     { get; set; }
 
@@ -52,7 +52,7 @@ public class HideUnhideEmptyRows : BaseActivity
 
     private long intStartRow { get; set; }
 
-    private List<long> arr_intAffectedRows { get; set; } = new List<long>();
+    private List<long> lstAffectedRows { get; set; } = new List<long>();
 
     /// <summary>
     /// The affected rows output is always set, and holds an empty array when nothing matched.
@@ -65,7 +65,7 @@ public class HideUnhideEmptyRows : BaseActivity
             intStartRow = StartRowIndex.Get(context);
 
             DoHideUnhideEmptyRows();
-            AffectedRows.Set(context, arr_intAffectedRows.ToArray());
+            AffectedRows.Set(context, lstAffectedRows.ToArray());
 
             EndExecution();
         }
@@ -79,7 +79,7 @@ public class HideUnhideEmptyRows : BaseActivity
     {
         // Reset on every run because the activity instance can run many times and the list would
         // otherwise carry rows from a previous run.
-        arr_intAffectedRows = new List<long>();
+        lstAffectedRows = new List<long>();
         Range excRange = null;
         InitWorkSheet();
 
@@ -108,12 +108,12 @@ public class HideUnhideEmptyRows : BaseActivity
                     }
                     // The recorded value is the absolute sheet row, which can differ from the loop
                     // counter when the used range does not begin at row 1.
-                    arr_intAffectedRows.Add(excRange.Row);
+                    lstAffectedRows.Add(excRange.Row);
                 }
             }
 
             // The workbook is saved only when at least one row was found empty.
-            if (arr_intAffectedRows.Count > 0)
+            if (lstAffectedRows.Count > 0)
             {
                 SaveWorkBook(true);
             }

@@ -42,8 +42,8 @@ namespace LanraRo.EasyExcel.Main
             // at run time.
             if (FilePath == null )
             {
-                var file_path_arg = new ValidationError("File Path can not be null");
-                metadata.AddValidationError(file_path_arg);
+                var validationError = new ValidationError("File Path can not be null");
+                metadata.AddValidationError(validationError);
             }
         }
         protected override void Execute(NativeActivityContext context)

@@ -77,7 +77,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
 
                 // A temporary worksheet holds the chart used as a canvas. It is deleted after the
                 // export even when no image path is given.
-                var excelAppChart = (Worksheet)xlWorkBook.Worksheets.Add();
+                var tempSheet = (Worksheet)xlWorkBook.Worksheets.Add();
                 
                 // The range goes to the clipboard as a screen-appearance bitmap, and the chart
                 // pastes it from there.
@@ -85,7 +85,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
 
                 if (!string.IsNullOrEmpty(strImage))
                 {
-                    ChartObjects chartObjects = (ChartObjects)excelAppChart.ChartObjects(Type.Missing);
+                    ChartObjects chartObjects = (ChartObjects)tempSheet.ChartObjects(Type.Missing);
                     // The chart is sized to the range's width and height, so the exported picture
                     // matches the range.
                     ChartObject chartView = chartObjects.Add(0, 0, cells.Width, cells.Height);
@@ -96,7 +96,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
                     chartView.Delete();
                 }
 
-                excelAppChart.Delete();
+                tempSheet.Delete();
             }
         }
     }

@@ -70,7 +70,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
                 // One temporary worksheet is shared by all exports and deleted once the loop ends.
                 // Adding it makes it active, so the picture sheet is activated again, as a shape
                 // can be selected only on the active sheet.
-                var excelAppChart = (Worksheet)xlWorkBook.Worksheets.Add();
+                var tempSheet = (Worksheet)xlWorkBook.Worksheets.Add();
                 xlWorkSheet.Activate();
                 for (int intIndex = 1; intIndex <= shapes.Count; intIndex++)
                 {
@@ -84,7 +84,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
                     {
                         shape.Select();
 
-                        ChartObjects chartObjects = (ChartObjects)excelAppChart.ChartObjects(Type.Missing);
+                        ChartObjects chartObjects = (ChartObjects)tempSheet.ChartObjects(Type.Missing);
                         // Each picture gets its own chart sized to that shape. The chart is
                         // deleted after export, so the next picture does not paste onto the
                         // previous one.
@@ -96,7 +96,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
                     }
                 }
 
-                excelAppChart.Delete();
+                tempSheet.Delete();
             }
             else
             {

@@ -28,7 +28,7 @@ namespace LanraRo.EasyExcel.Sheets
         [Category("Input")]
         public InArgument<string> DestinationColRange { get; set; }
 
-        private string strSoureCell { get; set; }
+        private string strSourceCell { get; set; }
         private string strDestinationCell { get; set; }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace LanraRo.EasyExcel.Sheets
             {
                 LoadWorkBookVariables(context);
 
-                strSoureCell = SourceColRange.Get(context);
+                strSourceCell = SourceColRange.Get(context);
                 strDestinationCell = DestinationColRange.Get(context);
                 
                 DoColumnMove();
@@ -61,7 +61,7 @@ namespace LanraRo.EasyExcel.Sheets
         {
             InitWorkSheet();
 
-            var sourceCell = GetSheetRange(strSoureCell);
+            var sourceCell = GetSheetRange(strSourceCell);
             var destinationCell = GetSheetRange(strDestinationCell);
 
             if (sourceCell != null && destinationCell != null)

@@ -47,7 +47,7 @@ namespace LanraRo.EasyExcel.Sheets
         #region Private Variable
 
         private string strCell { get; set; }
-        private string[] strArr { get; set; }
+        private string[] arrResult { get; set; }
         private DataTable dtResult { get; set; }
 
         #endregion
@@ -63,7 +63,7 @@ namespace LanraRo.EasyExcel.Sheets
                 DoExtractHyperLinks();
                 // Result stays null when the range resolves to nothing or holds no hyperlinks.
                 // UrlTable is then an empty table with its columns.
-                Result.Set(context,strArr);
+                Result.Set(context,arrResult);
                 UrlTable.Set(context, dtResult);
                 base.EndExecution();
             }
@@ -79,22 +79,22 @@ namespace LanraRo.EasyExcel.Sheets
         private void DoExtractHyperLinks()
         {
             base.InitWorkSheet();
-            List<string> strResult = new List<string>();
-            strArr = null;
+            List<string> lstResult = new List<string>();
+            arrResult = null;
             dtResult = getTable();
 
-            Range strRange = GetSheetRange(strCell);
-            if (strRange !=null)
+            Range rngCells = GetSheetRange(strCell);
+            if (rngCells !=null)
             {
-                foreach (Hyperlink rowHl in strRange.Cells.Hyperlinks)
+                foreach (Hyperlink rowHl in rngCells.Cells.Hyperlinks)
                 {
-                    strResult.Add(rowHl.Address);
+                    lstResult.Add(rowHl.Address);
                     // Values are added in the table's column order: DisplayText, Url, CellInfo.
                     // CellInfo is an A1-style reference such as "B7".
                     dtResult.Rows.Add(rowHl.TextToDisplay, rowHl.Address, GetExcelColumnName(rowHl.Range.Column)+ rowHl.Range.Row);
                 }
 
-                strArr = (strResult.Count > 0) ? strResult.ToArray() : strArr;
+                arrResult = (lstResult.Count > 0) ? lstResult.ToArray() : arrResult;
 
             }
         }

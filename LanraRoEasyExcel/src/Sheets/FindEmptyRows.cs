@@ -29,7 +29,7 @@ namespace LanraRo.EasyExcel.Sheets
         #endregion
 
         #region Private Properties
-        private List<long> arr_intAffectedRows { get => this.affectedRowsList; set => this.affectedRowsList = value; }
+        private List<long> lstAffectedRows { get => this.affectedRowsList; set => this.affectedRowsList = value; }
         private long intStartRow { get => this.startRow; set => this.startRow = value; }
         #endregion
 
@@ -55,7 +55,7 @@ namespace LanraRo.EasyExcel.Sheets
                 ReadEmptyRows();
 
                 // Holds sheet row numbers. Empty rows above the used range can never appear.
-                AffectedRows.Set(context, arr_intAffectedRows.ToArray());
+                AffectedRows.Set(context, lstAffectedRows.ToArray());
 
                 EndExecution();
             }
@@ -74,7 +74,7 @@ namespace LanraRo.EasyExcel.Sheets
         {
             Microsoft.Office.Interop.Excel.Range xlCell = null;
 
-            arr_intAffectedRows = new List<long>();
+            lstAffectedRows = new List<long>();
             InitWorkSheet();
 
             Range xlRange = xlWorkSheet.UsedRange;
@@ -91,7 +91,7 @@ namespace LanraRo.EasyExcel.Sheets
                     // CountA over EntireRow counts every column of the sheet, not just the used
                     // range. A row counts as empty only when no cell anywhere in it holds a value.
                     if (xlWorkBook.Application.WorksheetFunction.CountA(xlRange.Cells[iRow, 1].EntireRow) == 0)
-                        arr_intAffectedRows.Add((xlCell).Row);
+                        lstAffectedRows.Add((xlCell).Row);
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace LanraRo.EasyExcel.Sheets
         #endregion
 
         #region Private Properties
-        private List<long> arr_intAffectedRows { get => this.affectedRowsList; set => this.affectedRowsList = value; }
+        private List<long> lstAffectedRows { get => this.affectedRowsList; set => this.affectedRowsList = value; }
         private long intStartRow { get => this.startRow; set => this.startRow = value; }
         #endregion
 
@@ -58,7 +58,7 @@ namespace LanraRo.EasyExcel.Sheets
 
                 HideUnhideRows();
 
-                AffectedRows.Set(context, arr_intAffectedRows.ToArray());
+                AffectedRows.Set(context, lstAffectedRows.ToArray());
 
                 EndExecution();
             }
@@ -77,7 +77,7 @@ namespace LanraRo.EasyExcel.Sheets
         {
             Microsoft.Office.Interop.Excel.Range xlCell = null;
 
-            arr_intAffectedRows = new List<long>();
+            lstAffectedRows = new List<long>();
             InitWorkSheet();
 
             Range xlRange = xlWorkSheet.UsedRange;
@@ -101,12 +101,12 @@ namespace LanraRo.EasyExcel.Sheets
 
                         // Records the sheet row even when it was already in the requested hidden
                         // state.
-                        arr_intAffectedRows.Add((xlCell).Row);
+                        lstAffectedRows.Add((xlCell).Row);
                     }
                 }
                 // Saves only when at least one row was recorded, so a scan that finds no empty
                 // rows leaves the file unwritten.
-                if (arr_intAffectedRows.Count > 0)
+                if (lstAffectedRows.Count > 0)
                     SaveWorkBook(true);
             }
         }

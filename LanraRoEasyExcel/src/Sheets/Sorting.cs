@@ -109,7 +109,7 @@ namespace LanraRo.EasyExcel.Sheets
 
         private void DoSorting()
         {
-            List<int> arrDataCols = new List<int>();
+            List<int> lstDataCols = new List<int>();
             Range rngColumns = null;
             int tblIndex = 0;
 
@@ -140,27 +140,27 @@ namespace LanraRo.EasyExcel.Sheets
             {
                 for (int i = 0; i < arrCols.Length; i++)
                 {
-                    arrDataCols.Add(GetColumnIndex(arrCols[i]));
+                    lstDataCols.Add(GetColumnIndex(arrCols[i]));
                 }
             }else
             {
                 // Indexes are 1-based positions within the table, not sheet column numbers.
-                arrDataCols.AddRange(arrColindexes.ToList());
+                lstDataCols.AddRange(arrColindexes.ToList());
             }
 
             if (arrOrder==null || arrOrder.Length==0)
             {
                 // With no order given, every column sorts ascending. For three columns this gives
                 // {0,0,0}.
-                arrOrder = Enumerable.Repeat(0, arrDataCols.Count()).ToArray();
+                arrOrder = Enumerable.Repeat(0, lstDataCols.Count()).ToArray();
             }
 
             // The list order sets the sort priority, so the first column is the primary key.
             // SortingOrder is matched by position and needs at least as many entries as there are
             // columns.
-            for (int cols = 0; cols < arrDataCols.Count(); cols++)
+            for (int cols = 0; cols < lstDataCols.Count(); cols++)
             {
-                rngColumns = tblExcel.ListColumns[arrDataCols[cols]].Range;
+                rngColumns = tblExcel.ListColumns[lstDataCols[cols]].Range;
                 
                 // An order of 0 means ascending, and any other value means descending.
                 xlWorkSheet.Sort.SortFields.Add(rngColumns, XlSortOn.xlSortOnValues, arrOrder[cols] == 0 ? XlSortOrder.xlAscending : XlSortOrder.xlDescending, Type.Missing, XlSortDataOption.xlSortNormal);

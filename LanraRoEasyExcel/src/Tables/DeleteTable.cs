@@ -41,7 +41,7 @@ namespace LanraRo.EasyExcel.Tables
                 strTableName = TableName.Get(context);
 
                 //Do Activity Action
-                DoDeleteableName();
+                DoDeleteTable();
 
                 ExecutionResult.Set(context, true);
 
@@ -58,7 +58,7 @@ namespace LanraRo.EasyExcel.Tables
                 HandleException(ex);
             }
         }
-        private void DoDeleteableName()
+        private void DoDeleteTable()
         {
             int intTableIndex = 0;
             //Init WorkSheet 
