@@ -81,12 +81,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public interface _Chart
-    {
-        bool Export(string Filename, object FilterName = null, object Interactive = null);
-    }
-
-    public class Chart : _Chart
+    public class Chart
     {
         // A picture pasted into a chart replaces what it shows.
         private static readonly ConditionalWeakTable<ExcelChart, Bitmap> pasted = new ConditionalWeakTable<ExcelChart, Bitmap>();

@@ -136,7 +136,7 @@ namespace LanraRo.EasyExcel.Base
 
                 // Range First letter from(A - Z) from 65 to 90. (a - z) from 97 - 122
                 columnName = ((char)(65 + modulo)).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;

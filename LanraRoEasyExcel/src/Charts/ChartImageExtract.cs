@@ -81,8 +81,6 @@ public class ChartImageExtract : BaseActivity
             strExt = strExt.Replace(".", "");
 
             xlsChart.Export(strPath, strExt.ToUpper(), missValue);
-
-            xlsChart = null;
         }
     }
 }

@@ -100,11 +100,11 @@ public class HideUnhideEmptyRows : BaseActivity
                 {
                     if (HideDelete == HideDeleteEnum.Hide)
                     {
-                        (excRange.EntireRow as Range).Hidden = true;
+                        excRange.EntireRow.Hidden = true;
                     }
                     else if (HideDelete == HideDeleteEnum.Unhide)
                     {
-                        (excRange.EntireRow as Range).Hidden = false;
+                        excRange.EntireRow.Hidden = false;
                     }
                     // The recorded value is the absolute sheet row, which can differ from the loop
                     // counter when the used range does not begin at row 1.

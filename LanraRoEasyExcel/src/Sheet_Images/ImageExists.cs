@@ -40,9 +40,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
 
                 intIndex = ImageIndex.Get(context);
 
-                var result = DoImageExists();
-
-                Result.Set(context, result);
+                Result.Set(context, DoImageExists());
 
                 EndExecution();
             }

@@ -100,7 +100,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
             }
             else
             {
-                Console.WriteLine($"No image(s) in the sheet");
+                Console.WriteLine("No image(s) in the sheet");
             }
         }
     }

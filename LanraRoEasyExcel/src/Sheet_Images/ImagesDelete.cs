@@ -60,7 +60,7 @@ namespace LanraRo.EasyExcel.Sheet_Images
                 }
                 else
                 {
-                    DeletedResult.Set(context, $"Deleted Successfully");
+                    DeletedResult.Set(context, "Deleted Successfully");
                 }
                 EndExecution();
             }

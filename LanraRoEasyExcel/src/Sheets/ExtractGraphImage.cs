@@ -58,7 +58,7 @@ namespace LanraRo.EasyExcel.Sheets
             for (int i = 1, loopTo = chartObjs.Count; i <= loopTo; i++)
             {
                 var chartobj =(ChartObject) chartObjs.Item(i);
-                var chart = (Chart)chartobj.Chart;
+                var chart = chartobj.Chart;
                 // Each chart is selected before it is exported.
                 chartobj.Select(Type.Missing);
                 if (chart.HasTitle)
@@ -72,7 +72,7 @@ namespace LanraRo.EasyExcel.Sheets
                 // The final name is the chart number, a dot and the upper-case extension. For
                 // example, the second chart with PNG becomes "2.PNG" inside the image folder.
                 strFileName = Path.Combine(this.strImageFolder, i.ToString() + "." + FileExtension.ToString().ToUpper());
-                 ((Microsoft.Office.Interop.Excel._Chart)chart).Export(strFileName, FileExtension.ToString().ToUpper(), missValue);
+                chart.Export(strFileName, FileExtension.ToString().ToUpper(), missValue);
             }
         }
     }

@@ -103,14 +103,13 @@ namespace LanraRo.EasyExcel.Sheets
         /// </summary>
         private DataTable getTable()
         {
-            DataTable tblResult = new DataTable()
+            return new DataTable()
             {
                 Columns = { { "DisplayText", typeof(string) },
                 {"Url",typeof(string) },
                 {"CellInfo",typeof(string) }
                 }
             };
-            return tblResult;
         }
 
         /// <summary>
@@ -129,7 +128,7 @@ namespace LanraRo.EasyExcel.Sheets
                 strAlpha = Convert.ToChar(65 + iRemain).ToString() + strAlpha;
                 // Removing the remainder before dividing keeps exact multiples of 26 from
                 // producing an extra letter.
-                iCol = (int)((iCol - iRemain) / 26);
+                iCol = (iCol - iRemain) / 26;
             }
             return strAlpha;
         }

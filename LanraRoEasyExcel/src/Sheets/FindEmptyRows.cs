@@ -22,7 +22,7 @@ namespace LanraRo.EasyExcel.Sheets
         /// <summary>
         /// Defaults to 1, which is the first row of the used range rather than of the sheet.
         /// </summary>
-        private InArgument<long> startRowIndex = (InArgument<long>)1L;
+        private InArgument<long> startRowIndex = 1L;
         private OutArgument<long[]> affectedRows;
         private List<long> affectedRowsList = new List<long>();
         private long startRow;
@@ -91,7 +91,7 @@ namespace LanraRo.EasyExcel.Sheets
                     // CountA over EntireRow counts every column of the sheet, not just the used
                     // range. A row counts as empty only when no cell anywhere in it holds a value.
                     if (xlWorkBook.Application.WorksheetFunction.CountA(xlRange.Cells[iRow, 1].EntireRow) == 0)
-                        lstAffectedRows.Add((xlCell).Row);
+                        lstAffectedRows.Add(xlCell.Row);
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace LanraRo.EasyExcel.Sheets
     {
         #region Variables
         #region Private Variables
-        private InArgument<long> startRowIndex = (InArgument<long>)1L;
+        private InArgument<long> startRowIndex = 1L;
         /// <summary>
         /// Only Hide and Unhide change visibility. Any other value leaves rows untouched, yet they
         /// are still reported and the workbook is still saved.
@@ -101,7 +101,7 @@ namespace LanraRo.EasyExcel.Sheets
 
                         // Records the sheet row even when it was already in the requested hidden
                         // state.
-                        lstAffectedRows.Add((xlCell).Row);
+                        lstAffectedRows.Add(xlCell.Row);
                     }
                 }
                 // Saves only when at least one row was recorded, so a scan that finds no empty

@@ -66,7 +66,7 @@ namespace LanraRo.EasyExcel.Sheets
         private void DoRemoveFilter()
         {
             base.InitWorkSheet();
-            Microsoft.Office.Interop.Excel.ListObjects tables = (Microsoft.Office.Interop.Excel.ListObjects)xlWorkSheet.ListObjects;
+            Microsoft.Office.Interop.Excel.ListObjects tables = xlWorkSheet.ListObjects;
 
             if (tables !=null && intTable>0)
             {

@@ -132,7 +132,7 @@ namespace LanraRo.EasyExcel.Sheets
                 // Sort fields left over from an earlier sort on this sheet are cleared, so only
                 // the fields added below apply.
                 xlWorkSheet.Sort.SortFields.Clear();
-                tblExcel = (ListObject)xlWorkSheet.ListObjects[tblIndex];
+                tblExcel = xlWorkSheet.ListObjects[tblIndex];
             }
 
             // Column names take priority. Column indexes are used only when no names are given.
@@ -188,7 +188,7 @@ namespace LanraRo.EasyExcel.Sheets
             int colIndex = 0;
             for (int i = 1, loopTo = tblExcel.ListColumns.Count; i <= loopTo; i++)
             {
-                if ((string)tblExcel.ListColumns[i].Name == colName)
+                if (tblExcel.ListColumns[i].Name == colName)
                 {
                     colIndex = i;
                     break;

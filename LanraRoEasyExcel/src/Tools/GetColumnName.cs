@@ -61,7 +61,7 @@ namespace LanraRo.EasyExcel.Tools
                 // Range First letter from (A-Z) from 65 to 90. (a-z) from 97-122
                 columnName = Convert.ToChar(65 + modulo) + columnName;
                 // For 28: modulo 1 adds "B", then (28-1)/26 = 1 adds "A".
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;

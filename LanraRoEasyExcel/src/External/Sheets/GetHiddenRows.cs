@@ -44,13 +44,11 @@ namespace LanraRo.EasyExcel.External.Sheets
         {
             InitSheet();
 
-            List<int> hiddenRows = new List<int>();
             // Rows without a row element in the XML, or without an explicit Hidden value, count as
             // visible.
-            List<int> RowList = OpenXmlWorkSheet.Descendants<Row>()
+            return OpenXmlWorkSheet.Descendants<Row>()
                 .Where(r => r.Hidden != null && r.Hidden.Value)
-                .Select(r => Convert.ToInt32(r.RowIndex.Value)).ToList().AsReadOnly().ToList();
-            return RowList;
+                .Select(r => Convert.ToInt32(r.RowIndex.Value)).ToList();
         }
     }
 }
