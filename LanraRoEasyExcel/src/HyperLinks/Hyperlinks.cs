@@ -40,19 +40,9 @@ namespace LanraRo.EasyExcel.HyperLinks
         private string strCell { get; set; }
         
         /// <summary>
-        /// Display text of the hyperlink with Plain Text Format
-        /// </summary>
-        private string strDisplayText { get; set; }
-        
-        /// <summary>
         /// Target Address of the Hyperlink
         /// </summary>
         private string strAddress { get; set; }
-        
-        /// <summary>
-        /// Define if the Hyperlink should overwrite the Display Text 
-        /// </summary>
-        private bool blnOverWrite { get; set; }
         #endregion 
         
         #region Protected Overwrites

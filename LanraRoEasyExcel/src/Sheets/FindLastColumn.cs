@@ -26,8 +26,6 @@ namespace LanraRo.EasyExcel.Sheets
         [DisplayName("Column Name")]
         public OutArgument<string> ColumnName { get; set; }
 
-        private string strCell { get; set; }
-
         private int intColIndex { get; set; }
 
         private string strColName { get; set; }

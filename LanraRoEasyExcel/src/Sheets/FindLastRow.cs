@@ -20,7 +20,6 @@ namespace LanraRo.EasyExcel.Sheets
         [RequiredArgument]
         [Description("Return the row index")]
         public OutArgument<int> RowIndex { get; set; }
-        private string strCell { get; set; }
 
         protected override void Execute(CodeActivityContext context)
         {

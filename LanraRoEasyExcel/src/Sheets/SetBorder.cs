@@ -49,8 +49,6 @@ namespace LanraRo.EasyExcel.Sheets
         public OutArgument<bool> Output { get; set; }
 
         private string strCell { get; set; }
-        private string strFontName { get; set; }
-        private double dblFontSize { get; set; }
         private double dblBorderWeight { get; set; }
         private Color colBorderColor { get; set; }
 
