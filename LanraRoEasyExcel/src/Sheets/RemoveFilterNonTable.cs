@@ -23,7 +23,7 @@ namespace LanraRo.EasyExcel.Sheets
         public OutArgument<bool> ExecutionResult { get; set; }
 
 
-        #region Overrider
+        #region Override Function
         protected override void Execute(CodeActivityContext context)
         {
             try

@@ -63,7 +63,7 @@ namespace LanraRo.EasyExcel.Sheets
         #endregion
 
 
-        #region Overrider
+        #region Override Function
 
         protected override void CacheMetadata(CodeActivityMetadata metadata)
         {
