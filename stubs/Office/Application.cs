@@ -57,7 +57,7 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public void Quit()
         {
-            foreach (var workbook in Workbooks.Open_.ToList())
+            foreach (var workbook in Workbooks.OpenItems.ToList())
                 workbook.Close(false);
             OfficeClipboard.Clear();
         }
@@ -66,7 +66,7 @@ namespace Microsoft.Office.Interop.Excel
     public class Workbooks
     {
         private readonly Application application;
-        internal readonly List<Workbook> Open_ = new List<Workbook>();
+        internal readonly List<Workbook> OpenItems = new List<Workbook>();
 
         internal Workbooks(Application application) { this.application = application; }
 
@@ -95,7 +95,7 @@ namespace Microsoft.Office.Interop.Excel
             var workbook = new Workbook(application, package, password);
             var reserved = package.Workbook.WorkbookXml.DocumentElement["fileSharing", Worksheet.SchemaMain]?.GetAttribute("reservationPassword");
             workbook.ReadOnly = !string.IsNullOrEmpty(reserved) && !(WriteResPassword is string modify && string.Equals(Hash(modify), reserved, StringComparison.OrdinalIgnoreCase));
-            Open_.Add(workbook);
+            OpenItems.Add(workbook);
             application.ActiveWorkbook = workbook;
             return workbook;
         }
@@ -204,9 +204,9 @@ namespace Microsoft.Office.Interop.Excel
             if (SaveChanges is bool save && save)
                 Save();
             Package.Dispose();
-            Application.Workbooks.Open_.Remove(this);
+            Application.Workbooks.OpenItems.Remove(this);
             if (Application.ActiveWorkbook == this)
-                Application.ActiveWorkbook = Application.Workbooks.Open_.LastOrDefault();
+                Application.ActiveWorkbook = Application.Workbooks.OpenItems.LastOrDefault();
         }
 
         /// <summary>Recalculates every formula; no external data source is reachable here.</summary>
